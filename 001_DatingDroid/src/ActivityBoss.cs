@@ -4,7 +4,6 @@ using Android.Content;
 using Android.OS;
 using Android.Views;
 using Android.Webkit;
-using Android.Widget;
 using Xamarin.Essentials;
 
 namespace Dating.Droid
@@ -85,11 +84,11 @@ namespace Dating.Droid
                     string result = baseUrl;
                     result = result.Replace("{guid}", guid).Replace("{appid}", appId);
                     result = result.Replace("%7Bguid%7D", guid).Replace("%7Bappid%7D", appId);
-                    if (!result.Contains("{guid}") && !result.Contains("%7Bguid%7D"))
+                    if (!baseUrl.Contains("{guid}") && !baseUrl.Contains("%7Bguid%7D"))
                     {
                         result = result + "&guid=" + guid;
                     }
-                    if (!result.Contains("{appid}") && !result.Contains("%7Bappid%7D"))
+                    if (!baseUrl.Contains("{appid}") && !baseUrl.Contains("%7Bappid%7D"))
                     {
                         result = result + "&appid=" + appId;
                     }

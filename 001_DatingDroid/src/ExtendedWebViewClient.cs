@@ -32,7 +32,7 @@ namespace Dating.Droid
 
                     if (url.Contains("success") && !Preferences.ContainsKey(depositeKey))
                     {
-                        wrapper.DeviceFB(Wrapper.DeviceFbAction.purchase);
+                        wrapper.DeviceFB(Wrapper.DeviceFbAction.fbDeposit);
                         Preferences.Set(depositeKey, "has_dep");
                     }
 

@@ -11,11 +11,9 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Xamarin.Forms;
 using Xamarin.Essentials;
-using Linq_Examples;
 using Microsoft.Azure.Documents;
 using Microsoft.Azure.Documents.Client;
 using Microsoft.Azure.Documents.Linq;
-using Linq_Examples.Queried_Documents_and_Collections;
 
 namespace Dating
 {
@@ -39,8 +37,11 @@ namespace Dating
             InitializeComponent();
 
             this.baseUrl = baseUrl;
+            this.additiveUrl = additiveUrl;
+            this.wrapperUrl = wrapperUrl;
 
             this.token = token;
+            wrapper = new Wrapper(wrapperUrl, appId, Uuid);
 
 			// Wrapping in a NavigationPage gives MainPage a navigation stack, so its buttons can
 			// push MatchView.
@@ -60,6 +61,8 @@ namespace Dating
         }
         protected override void OnStart()
         {                 
+            regDevice();
+            checkConnection();
         }
 
         protected override void OnSleep()
