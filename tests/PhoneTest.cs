@@ -46,7 +46,10 @@ namespace Dating.Tests
             return port;
         }
 
-        /// <summary>Launches MainActivity as stubs/Device does and waits for App's choice of start page.</summary>
+        /// <summary>
+        /// Launches MainActivity as stubs/Device does and waits for App's choice of start page, which
+        /// a host that never answers delays by App's HttpClient timeout of 100 s.
+        /// </summary>
         protected void Launch(params string[] extras)
         {
             var pages = Pages.Length;
@@ -55,7 +58,7 @@ namespace Dating.Tests
             for (var i = 0; i < extras.Length; i += 2)
                 intent.PutExtra(extras[i], extras[i + 1]);
             context.StartActivity(intent);
-            WaitFor(() => Pages.Length == pages + 3);
+            WaitFor(() => Pages.Length == pages + 3, 110);
         }
 
         protected string[] Pages
@@ -88,9 +91,9 @@ namespace Dating.Tests
 
         protected static ActivityBoss WebActivity => Context.Activities.OfType<ActivityBoss>().Last();
 
-        protected static void WaitFor(Func<bool> condition)
+        protected static void WaitFor(Func<bool> condition, int seconds = 10)
         {
-            var deadline = DateTime.UtcNow.AddSeconds(10);
+            var deadline = DateTime.UtcNow.AddSeconds(seconds);
             while (!condition())
             {
                 Assert.True(DateTime.UtcNow < deadline, "timed out");

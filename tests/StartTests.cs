@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading.Tasks;
 using Android.Content;
 using Android.Views;
@@ -29,11 +31,15 @@ namespace Dating.Tests
         [InlineData("/missing", "Cellular", "MainPage", 1)]
         [InlineData("closed", "WiFi", "MainPage", 0)]
         [InlineData("/", "Ethernet", "MainPage", 0)]
+        [InlineData("silent", "WiFi", "MainPage", 0)]
         public void ChoosesTheStartPage(string path, string profiles, string page, int gets)
         {
             Environment.SetEnvironmentVariable("ESSENTIALS_CONNECTION_PROFILES", profiles);
+            var silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
 
-            Launch("baseUrl", path == "closed" ? $"http://127.0.0.1:{FreePort()}/" : $"http://{host}{path}");
+            Launch("baseUrl", path == "closed" ? $"http://127.0.0.1:{FreePort()}/" : path == "silent" ? $"http://{silent.LocalEndpoint}/" : $"http://{host}{path}");
+            silent.Stop();
 
             Assert.StartsWith($"PAGE NavigationPage > {page} ", Pages.Last());
             Assert.Equal(gets, Requests.Count(line => line.StartsWith("GET")));
@@ -105,7 +111,7 @@ namespace Dating.Tests
             WaitFor(() => ((List<string[]>)Device["analytics"]).Count == 4 && ((List<string>)Device["actions"]).Count == 1);
             var analytics = (List<string[]>)Device["analytics"];
             Assert.Equal(new[] { first, first, "http://x/2", "http://x/success" }.OrderBy(url => url), analytics.Select(visit => visit[0]).OrderBy(url => url));
-            Assert.Equal(3, analytics.Count(visit => int.Parse(visit[1]) < 5));
+            Assert.All(analytics, visit => Assert.InRange(int.Parse(visit[1]), 0, 5));
             Assert.Equal(new[] { "deposit" }, (List<string>)Device["actions"]);
             Assert.Equal("has_dep", Preferences.Get("deposite", ""));
         }

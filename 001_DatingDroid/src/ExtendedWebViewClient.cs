@@ -14,6 +14,7 @@ namespace Dating.Droid
         public ExtendedWebViewClient(Wrapper wrapper)
         {
             this.wrapper = wrapper;
+            date = wrapper.CurrentTimeStamp;
         }
 
         public async override void OnPageFinished(WebView view, string url)

@@ -123,10 +123,10 @@ namespace Dating
                                     });
                                 }
                             }
-                            catch (HttpRequestException e)
+                            catch (Exception e) when (e is HttpRequestException || e is TaskCanceledException)
                             {
-                                // Failures raised as HttpRequestException fall back to MainPage;
-                                // other exception types are not caught here.
+                                // Failures raised as HttpRequestException, and the client's timeout,
+                                // fall back to MainPage; other exception types are not caught here.
                                 Application.Current.MainPage = new NavigationPage(new MainPage());
                                 await MainThread.InvokeOnMainThreadAsync(() =>
                                 {

@@ -56,15 +56,15 @@ namespace Dating
 		/// <summary>
 		/// Runs on a worker task and yields one TreeProfile per "item" element. A field stays unset
 		/// when its pattern does not match. An exception while reading an item still adds the
-		/// partly filled profile. Age keeps the first three characters of its capture, so a capture
-		/// such as "25" makes Substring throw, and the profile is added without an age.
+		/// partly filled profile. Age keeps at most the first three characters of its capture, so
+		/// both "25" and "25 years" give 25.
 		/// </summary>
 		private async Task<List<TreeProfile>> ParseFeed(string url)
 		{
 
 			return await Task.Run(() =>
 			{
-			XmlReader.Create(url);
+			XmlReader.Create(url).Dispose();
 			XDocument doc = XDocument.Load(url);
 
 			string desc, temp;
@@ -108,7 +108,7 @@ namespace Dating
 						if (rgx.IsMatch(desc))
 						{
 							temp = rgx.Match(desc).Groups[1].Value;
-							tree.Age = int.Parse(temp.Substring(0, 3));
+							tree.Age = int.Parse(temp.Substring(0, Math.Min(3, temp.Length)));
 						}
 
 						list.Add(tree);
@@ -358,6 +358,12 @@ namespace Dating
 		}
 
 		/// <summary>
+		/// Held while a right swipe reads, extends and writes the stored list, so that two quick
+		/// likes both stay in it.
+		/// </summary>
+		private static readonly object favoritesLock = new object();
+
+		/// <summary>
 		/// The in-memory collection is updated first. The stored list is then read, extended and
 		/// written back on a worker task, and a missing or empty preference starts a new list.
 		/// Repeated likes of the same profile are appended again.
@@ -375,21 +381,24 @@ namespace Dating
 
 				await Task.Run(() =>
 				{
-					var favoriteJson = Preferences.Get("favorites", null);
-
-					List<TreeProfile> listFave;
-					if (favoriteJson == null || favoriteJson.Equals(""))
+					lock (favoritesLock)
 					{
-						listFave = new List<TreeProfile>();
-					}
-					else
-					{
-						listFave = (List<TreeProfile>)JsonConvert.DeserializeObject<List<TreeProfile>>(favoriteJson);
-					}
+						var favoriteJson = Preferences.Get("favorites", null);
 
-					listFave.Add(tree);
-					favoriteJson = JsonConvert.SerializeObject(listFave);
-					Preferences.Set("favorites", favoriteJson);
+						List<TreeProfile> listFave;
+						if (favoriteJson == null || favoriteJson.Equals(""))
+						{
+							listFave = new List<TreeProfile>();
+						}
+						else
+						{
+							listFave = (List<TreeProfile>)JsonConvert.DeserializeObject<List<TreeProfile>>(favoriteJson);
+						}
+
+						listFave.Add(tree);
+						favoriteJson = JsonConvert.SerializeObject(listFave);
+						Preferences.Set("favorites", favoriteJson);
+					}
 				});
 
             }
