@@ -29,7 +29,7 @@ namespace Dating
         /// Preferences keys: one for the stored UUID, and one for the flag that, when present,
         /// skips the reachability test.
         /// </summary>
-        private string UUID = "uuid";
+        private string uuidKey = "uuid";
         private string deeplinkKey = "deeplink";
         private string token = String.Empty;
         public App(string baseUrl, string additiveUrl, string wrapperUrl, string token)
@@ -178,11 +178,11 @@ namespace Dating
         {
             get
             {
-                var uuid = Preferences.Get(UUID, string.Empty);
+                var uuid = Preferences.Get(uuidKey, string.Empty);
                 if (string.IsNullOrEmpty(uuid))
                 {
                     uuid = System.Guid.NewGuid().ToString();
-                    Preferences.Set(UUID, uuid);
+                    Preferences.Set(uuidKey, uuid);
                 }
 
                 return uuid;
@@ -190,7 +190,7 @@ namespace Dating
 
             set
             {
-                Preferences.Set(UUID, value);
+                Preferences.Set(uuidKey, value);
             }
         }
     }

@@ -47,9 +47,9 @@ namespace Dating
 		private CardStackView stack;
 		/// <summary>
 		/// Size of the current deck, set by getPhotos; processSwipe treats the card whose Id is
-		/// manCount - 1 as the last one.
+		/// cardCount - 1 as the last one.
 		/// </summary>
-		private int manCount;
+		private int cardCount;
 
 
 
@@ -163,9 +163,9 @@ namespace Dating
 
         /// <summary>
         /// Makes one profile per picture, with Id equal to its index. Age is 18 + Next(0, 12), so
-        /// it lies between 18 and 29. The name at the same index comes from malePop (14 entries)
-        /// for the 12 women pictures, or from femalePop (15 entries) for the 10 men pictures. For
-        /// women this gives Ids 0 to 11 and a manCount of 12.
+        /// it lies between 18 and 29. The name at the same index comes from womenNames (14 entries)
+        /// for the 12 women pictures, or from menNames (15 entries) for the 10 men pictures. For
+        /// women this gives Ids 0 to 11 and a cardCount of 12.
         /// </summary>
         private List<TreeProfile> getPhotos()
         {
@@ -177,35 +177,35 @@ namespace Dating
                 "b6.jpg", "b8.jpg", "b9.jpg", "b10.jpg", "b11.jpg" };
             string[] womenPics = { "g1.jpg", "g2.jpeg", "g3.png", "g3.jpg", "g4.png",
                 "g5.jpeg", "g6.jpg", "g7.jpg", "g8.jpg", "g9.jpg", "g10.jpg", "g11.jpg" };
-			string[] malePop = { "Emmy", "Hannah", "Jess", "Meg", "Lucy", "Chloe", "Saffi", "Charlotte",
+			string[] womenNames = { "Emmy", "Hannah", "Jess", "Meg", "Lucy", "Chloe", "Saffi", "Charlotte",
 			"Lauren", "Becca", "Kaysa", "Amy", "Ann", "Sasha"};
-			string[] femalePop = { "Chace", "Drake", "Matthias", "Reid", "Aarav", "Donte", "Kenneth", "Joel",
+			string[] menNames = { "Chace", "Drake", "Matthias", "Reid", "Aarav", "Donte", "Kenneth", "Joel",
 			"Colton", "Karter", "Rogelio", "Darwin", "Paul", "Charlie", "Jose"};
 
 
             if (woman)
             {
-				// Matching the array length makes the last Id equal to manCount - 1.
-				manCount = womenPics.Length;
+				// Matching the array length makes the last Id equal to cardCount - 1.
+				cardCount = womenPics.Length;
                 for (int i = 0; i < womenPics.Length; i++)
                 {
                     TreeProfile p = new TreeProfile();
                     p.Id = i;
 					p.Age = 18 + rand.Next(0, 12);
-					p.Name = malePop[i];
+					p.Name = womenNames[i];
                     p.ProfilePic = womenPics[i].ToString();
 					list.Add(p);
                 }
             }
             else
             {
-				manCount = menPics.Length;
+				cardCount = menPics.Length;
                 for (int i = 0; i < menPics.Length; i++)
                 {
                     TreeProfile p = new TreeProfile();
                     p.Id = i;
 					p.Age = 18 + rand.Next(0, 12);
-					p.Name = femalePop[i];
+					p.Name = menNames[i];
                     p.ProfilePic = menPics[i];
 					list.Add(p);
                 }
@@ -368,10 +368,10 @@ namespace Dating
 		/// written back on a worker task, and a missing or empty preference starts a new list.
 		/// Repeated likes of the same profile are appended again.
 		/// </summary>
-		async void processSwipe(object sender, SwipeCards.Controls.Arguments.SwipedEventArgs e2)
+		async void processSwipe(object sender, SwipeCards.Controls.Arguments.SwipedEventArgs e)
 		{
-			var tree = e2.Item as TreeProfile;
-            if (e2.Direction == SwipeCards.Controls.Arguments.SwipeDirection.Right)
+			var tree = e.Item as TreeProfile;
+            if (e.Direction == SwipeCards.Controls.Arguments.SwipeDirection.Right)
             {
                 // LIKE
                 favorites.Add(tree);
@@ -408,9 +408,9 @@ namespace Dating
 				Stream audioStream = assembly.GetManifestResourceStream("Dating.gasp.wav");
 			}
 			 
-			// Ids run from 0 to manCount - 1 in deck order; with 12 cards, swiping the card with
+			// Ids run from 0 to cardCount - 1 in deck order; with 12 cards, swiping the card with
 			// Id 11 triggers Setup.
-			if (tree.Id == manCount - 1)
+			if (tree.Id == cardCount - 1)
 			{
 				stack.Setup();
 			}
