@@ -86,22 +86,19 @@ namespace Dating
 						rgx = new Regex(".*src=\"(.+)\" border");
 						if (rgx.IsMatch(desc))
 						{
-                            temp = rgx.Match(desc).Groups[1].Value;
-							tree.ProfilePic = temp;
+							tree.ProfilePic = rgx.Match(desc).Groups[1].Value;
 						}
 
 						rgx = new Regex(".*alt=\"(.+)\"><");
 						if (rgx.IsMatch(desc))
 						{
-							temp = rgx.Match(desc).Groups[1].Value;
-							tree.Name = temp;
+							tree.Name = rgx.Match(desc).Groups[1].Value;
 						}
 
 						rgx = new Regex(".*Description:(.+)<br");
 						if (rgx.IsMatch(desc))
 						{
-							temp = rgx.Match(desc).Groups[1].Value;
-							tree.Description = temp;
+							tree.Description = rgx.Match(desc).Groups[1].Value;
 						}
 
 						rgx = new Regex(".*Age: (.+) <br.+");
@@ -193,7 +190,7 @@ namespace Dating
                     p.Id = i;
 					p.Age = 18 + rand.Next(0, 12);
 					p.Name = womenNames[i];
-                    p.ProfilePic = womenPics[i].ToString();
+                    p.ProfilePic = womenPics[i];
 					list.Add(p);
                 }
             }
@@ -266,7 +263,7 @@ namespace Dating
 
 
 
-				var layout = (RelativeLayout)(card.Content);
+				var layout = (RelativeLayout)card.Content;
 
 
 
@@ -392,7 +389,7 @@ namespace Dating
 						}
 						else
 						{
-							listFave = (List<TreeProfile>)JsonConvert.DeserializeObject<List<TreeProfile>>(favoriteJson);
+							listFave = JsonConvert.DeserializeObject<List<TreeProfile>>(favoriteJson);
 						}
 
 						listFave.Add(tree);

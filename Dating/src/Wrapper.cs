@@ -157,13 +157,11 @@ namespace Dating
         /// </summary>
         Dictionary<string, string> buildFormPostData()
         {
-            Dictionary<string, string> returnData = new Dictionary<string, string>
+            return new Dictionary<string, string>
             {
                 {"appId", appId},
                 {"uuid", uuid}
             };
-
-            return returnData;
         }
 
         public async Task<int> DeviceFB(DeviceFbAction deviceFbAction)
@@ -179,7 +177,7 @@ namespace Dating
                 Dictionary<string, string> form = buildFormPostData();
                 // Only fbDeposit sends "deposit". Every other value, fbRegister included, sends
                 // "register".
-                form.Add("action", ((int)deviceFbAction == (int)DeviceFbAction.fbDeposit ? "deposit" : "register"));
+                form.Add("action", deviceFbAction == DeviceFbAction.fbDeposit ? "deposit" : "register");
 
                 HttpRequestMessage requestMessage = new HttpRequestMessage()
                 {

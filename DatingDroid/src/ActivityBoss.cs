@@ -81,8 +81,7 @@ namespace Dating.Droid
                     string guid = wrapper.uuid;
                     string appId = wrapper.appId;
 
-                    string result = baseUrl;
-                    result = result.Replace("{guid}", guid).Replace("{appid}", appId);
+                    string result = baseUrl.Replace("{guid}", guid).Replace("{appid}", appId);
                     result = result.Replace("%7Bguid%7D", guid).Replace("%7Bappid%7D", appId);
                     if (!baseUrl.Contains("{guid}") && !baseUrl.Contains("%7Bguid%7D"))
                     {

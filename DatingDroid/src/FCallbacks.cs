@@ -23,8 +23,7 @@ namespace Dating.Droid
                 {
                     Log.Debug("faceCalllll", haveDeeplink.ToString());
                     Log.Debug("deepling appl ", appLinkData.TargetUri.ToString());
-                    string androidUrl = appLinkData.TargetUri.ToString();
-                    string[] results = androidUrl.Split("://",StringSplitOptions.None);
+                    string[] results = appLinkData.TargetUri.ToString().Split("://",StringSplitOptions.None);
                     if (results.Length >= 2)
                     {
                         Preferences.Set("deeplink", results[1]);
